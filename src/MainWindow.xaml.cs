@@ -141,7 +141,7 @@ namespace IrisNotification {
 	        Win32.SetForegroundWindow(handle);	// Set foreground window
 	    }
 		
-		private void Window_MouseLeftButtonUp(object sender, System.Windows.Input.MouseEventArgs e) {
+		private void Window_MouseLeftButtonUp(object sender, MouseEventArgs e) {
 			ActivateWindow(window_handle);
 			
 			exit_code = 1;
