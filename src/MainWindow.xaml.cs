@@ -32,10 +32,9 @@ namespace IrisNotification {
 			string[] args = Environment.GetCommandLineArgs();
 			
 			// Spot the Window
-			int spot = int.Parse(args[4]) ;
+			int spot = int.Parse(args[4]);
 			
-			Rect workingArea = SystemParameters.WorkArea;
-			this.Left = workingArea.Right - this.Width;
+			this.Left = SystemParameters.WorkArea.Right - this.Width;
 			this.Top = TopLocationForSpot(spot);
 			current_spot = spot;
 
@@ -69,8 +68,7 @@ namespace IrisNotification {
 				int killTimeout = 2500; // 2.5s 
 				System.Threading.Thread.Sleep(timeoutInMS); // Wait
 				System.Threading.Thread.Sleep(killTimeout); // Wait
-				Process current_process = Process.GetCurrentProcess();
-				current_process.Kill();
+				Process.GetCurrentProcess().Kill();
 			}){IsBackground = true}.Start();
 			
 			new System.Threading.Thread(consoleInputThreadCallback){IsBackground = true}.Start();
